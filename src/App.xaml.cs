@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace AlsaFen
+{
+    public partial class App : Application
+    {
+    }
+}
