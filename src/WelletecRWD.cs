@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace AlsaFen
 {
@@ -41,14 +42,14 @@ namespace AlsaFen
                     k = k + 2;
                 }
                 modbusStatus = "  Connected";
-                statusColor = "Lime";
+                statusColor = Brushes.DarkGreen;
                 return true;
             }
 
             else
             {
                 modbusStatus = "  Connection Failed";
-                statusColor = "Red";
+                statusColor = Brushes.DarkRed;
                 return false;
             }
         }
@@ -63,13 +64,13 @@ namespace AlsaFen
             if (response)
             {
                 modbusStatus = "  Connected";
-                statusColor = "Lime";
+                statusColor = Brushes.DarkGreen;
                 return true;
             }
             else
             {
                 modbusStatus = "  Connection Failed";
-                statusColor = "Red";
+                statusColor = Brushes.DarkRed;
                 return false;
             }
         }
@@ -84,13 +85,13 @@ namespace AlsaFen
             if (response)
             {
                 modbusStatus = "  Connected";
-                statusColor = "Lime";
+                statusColor = Brushes.DarkGreen;
                 return true;
             }
             else
             {
                 modbusStatus = "  Connection Failed";
-                statusColor = "Red";
+                statusColor = Brushes.DarkRed;
                 return true;
             }
         }
