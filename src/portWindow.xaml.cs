@@ -221,7 +221,7 @@ namespace AlsaFen
                 btnOtomatik.IsEnabled = true;
                 //--------
                 if (lstPorts.SelectedItem.ToString() != Data.portSettings.port) return true;
-                else if (SlBaudRate.Value != System.Convert.ToDouble(Data.portSettings.baudRate)) return true;
+                else if (SlBaudRate.Value != System.Convert.ToDouble(Metodlar.baudRateToIndeks(Data.portSettings.baudRate))) return true;
                 else if (SlParite.Value != System.Convert.ToDouble(Data.portSettings.parite)) return true;
                 else if (numSlaveID.Value != System.Convert.ToDouble(Data.portSettings.slaveID)) return true;
                 else return false;
