@@ -23,20 +23,20 @@ namespace AlsaFen.Tests
                 .ToList();
         }
 
-        static List<string> Combolar(XmlNode xn, int adet)
+        static List<string> Combolar(XmlNode xn, int adet, string dil = "EN")
         {
             return Enumerable.Range(0, adet)
-                .Select(i => xn["Combo" + i + "_EN"].InnerText)
+                .Select(i => xn["Combo" + i + "_" + dil].InnerText)
                 .Where(s => s != "")
                 .ToList();
         }
 
-        static int PotSayisi(string kaynak, int girisTipi, int? potA)
+        static int PotSayisi(string kaynak, int girisTipi, int? potA, string dil = "EN")
         {
             return Kayitlar(kaynak).Cast<XmlNode>()
                 .Where(xn => xn["GirisTipi"].InnerText == girisTipi.ToString())
                 .Where(xn => potA == null || xn["PotA"].InnerText == potA.ToString())
-                .Sum(xn => Combolar(xn, 10).Count);
+                .Sum(xn => Combolar(xn, 10, dil).Count);
         }
 
         [Fact]
@@ -62,11 +62,18 @@ namespace AlsaFen.Tests
             Assert.Equal(3, PotSayisi(Properties.Resources.kaynak_PotA, 0, null));
             Assert.Equal(3, PotSayisi(Properties.Resources.kaynak_PotA, 1, null));
             Assert.Equal(5, PotSayisi(Properties.Resources.kaynak_PotA, 2, null));
-            foreach (int[] tipKod in new[] { new[] { 0, 0 }, new[] { 0, 3 }, new[] { 0, 7 }, new[] { 1, 0 }, new[] { 1, 3 }, new[] { 1, 7 },
-                                             new[] { 2, 0 }, new[] { 2, 2 }, new[] { 2, 4 }, new[] { 2, 6 }, new[] { 2, 8 } })
+            // optDegerGetir accepts device codes 0-9 for every input type, so each (type, code)
+            // pair must find exactly one ten-entry pot list in both languages.
+            for (int tip = 0; tip <= 2; tip++)
             {
-                Assert.Equal(10, PotSayisi(Properties.Resources.kaynak_PotB, tipKod[0], tipKod[1]));
-                Assert.Equal(10, PotSayisi(Properties.Resources.kaynak_PotC, tipKod[0], tipKod[1]));
+                for (int kod = 0; kod <= 9; kod++)
+                {
+                    foreach (string dil in new[] { "TR", "EN" })
+                    {
+                        Assert.Equal(10, PotSayisi(Properties.Resources.kaynak_PotB, tip, kod, dil));
+                        Assert.Equal(10, PotSayisi(Properties.Resources.kaynak_PotC, tip, kod, dil));
+                    }
+                }
             }
         }
     }
