@@ -1045,9 +1045,12 @@ namespace AlsaFen
                     {
                         // Convert.ToSingle reads with the thread's CurrentCulture, which matches
                         // the separators supplied from sysci above. Text that cannot be parsed
-                        // throws FormatException here, outside the try below.
+                        // throws FormatException here, outside the try below. The text shows
+                        // the reading rounded to the row's decimals, so the value is compared
+                        // with the reading rounded the same way.
                         floatDeger = Convert.ToSingle(tempDeger);
-                        if (floatDeger != h.doubleDeger)
+                        int basamak = h.Tip == "float" ? 1 : Convert.ToInt32(h.Tip.Substring(5));
+                        if (floatDeger != Convert.ToSingle(h.doubleDeger.ToString("F" + basamak)))
                         {
                             float[] floatValue = { floatDeger };
                             byte[] bytes = new byte[4];
@@ -1709,8 +1712,6 @@ namespace AlsaFen
             }
             else
             {
-                h.doubleDeger = h.ComboDeger;
-                h.optDeger = h.ComboDeger;
                 e.Handled = true;
             }
         }

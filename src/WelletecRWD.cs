@@ -92,7 +92,7 @@ namespace AlsaFen
             {
                 modbusStatus = "  Connection Failed";
                 statusColor = Brushes.DarkRed;
-                return true;
+                return false;
             }
         }
 

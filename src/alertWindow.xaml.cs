@@ -35,7 +35,7 @@ namespace AlsaFen
 
             // Owner must be set before loading, as for onayWindow.
             int locationIndexer = 0;
-            string[] Objeler = Owner.ToString().Split('.');
+            string[] Objeler = Owner.GetType().ToString().Split('.');
             if (Objeler[1] == "MainWindow")
             {
                 locationIndexer = 4;

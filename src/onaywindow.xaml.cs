@@ -57,7 +57,7 @@ namespace AlsaFen
             int locationIndexer = 0;
             // Owner must be set before loading. A "MainWindow" segment after the first dot halves
             // the offset, so the 380x180 dialog sits 95 right of and 45 below the owner's centre.
-            string[] Objeler = Owner.ToString().Split('.');
+            string[] Objeler = Owner.GetType().ToString().Split('.');
             sahip = Objeler[1];
 
             if (sahip == "MainWindow")

@@ -48,12 +48,12 @@ namespace AlsaFen
             btnOtomatik.Content = rm.GetString("btnOtomatik", ci);
             //-----------------------
             int fark = 0;
-            string[] sender_ = Owner.ToString().Split('.');
+            string[] sender_ = Owner.GetType().ToString().Split('.');
             if (sender_[1] == "MainWindow")
                 fark = 4;
             else
                 fark = 2;
-            // fark depends on whether the owner's text names MainWindow. With Height 360, fark 2
+            // fark depends on whether the owner's type is MainWindow. With Height 360, fark 2
             // puts the dialog's centre on the owner's centre, while fark 4 places its top only 90
             // above it.
             Top = Owner.Top + Owner.Height / 2 - (Height / fark);
@@ -115,6 +115,9 @@ namespace AlsaFen
         {
             // Auto stays disabled so a second search cannot start while one runs.
             btnOtomatik.IsEnabled = false;
+            // A previous search's result must not be applied if this one finds nothing.
+            tempBaudRate = 0;
+            tempSlaveID = 0;
             w = new waitWindow();
             w.Owner = this;
             // The bar counts single probes rather than percent: 7 baud rates × 3 parities × 247
@@ -196,6 +199,7 @@ namespace AlsaFen
                     lstPorts.SelectedIndex = -1;
                 //---------------------
                 SlBaudRate.IsEnabled = true;
+                SlParite.IsEnabled = true;
                 //---------------------
                 return true;
             }
@@ -301,7 +305,7 @@ namespace AlsaFen
                     else
                         port = null;
                 });
-                // With no port selected, the search ends at once without touching the temp fields.
+                // With no port selected, the search ends at once and finds nothing.
                 if (port == null) return;
                 for (int k = 0; k < baudRates.Count; k++)
                 {

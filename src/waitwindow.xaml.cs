@@ -46,7 +46,7 @@ namespace AlsaFen
             int locationIndexer = 0;
             // Owner must be set before loading. The segment after the first dot picks both the
             // placement and the Escape handling.
-            string[] Objeler = Owner.ToString().Split('.');
+            string[] Objeler = Owner.GetType().ToString().Split('.');
             sahip = Objeler[1];
 
             if (sahip == "MainWindow")
