@@ -1169,9 +1169,9 @@ namespace AlsaFen
             // Baud rate, parity and slave ID are found at positions 0, 1 and 2 of the sorted
             // lvTemelAyarlar2, so the XML Sira values must keep them there. Each changed value is
             // kept for SaveChanges_Click.
-            Hucre br = AdresGetir(0, lvTemelAyarlar2);
-            Hucre pr = AdresGetir(1, lvTemelAyarlar2);
-            Hucre sid = AdresGetir(2, lvTemelAyarlar2);
+            Hucre br = AdresGetir(Data.ListeSira.Liste2Sira_BaudRate, lvTemelAyarlar2);
+            Hucre pr = AdresGetir(Data.ListeSira.Liste2Sira_Parite, lvTemelAyarlar2);
+            Hucre sid = AdresGetir(Data.ListeSira.Liste2Sira_KoleID, lvTemelAyarlar2);
             int degisken = 0;
 
             if (br.ComboDeger != br.doubleDeger)
@@ -1874,8 +1874,8 @@ namespace AlsaFen
                         ComboChange(sender, e, lvTemelAyarlar1);
                         // Row 2's optDeger is the input type GirisTipiGetir(2) returns, so setting
                         // it makes optDoldur and optDegerGetir rebuild rows 3 to 5 for that type.
-                        Hucre potAHucre = AdresGetir(2, lvTemelAyarlar1);
-                        potAHucre.optDeger = combo.SelectedIndex;
+                        Hucre girisTipiHucre = AdresGetir(Data.ListeSira.Liste1Sira_GirisTipi, lvTemelAyarlar1);
+                        girisTipiHucre.optDeger = combo.SelectedIndex;
                         optDoldur(lvTemelAyarlar1);
                         optDegerGetir(lvTemelAyarlar1);
                         return;
@@ -1922,7 +1922,7 @@ namespace AlsaFen
         public void optDegerGetir(ListView lv)
         {
             //Genel Widget ayarları
-            Hucre seciliTip = AdresGetir(0, lv);                    // cıkısı ayarlar. Analog ve output seçenekleri
+            Hucre seciliTip = AdresGetir(Data.ListeSira.Liste1Sira_GirisDegeri, lv);                    // cıkısı ayarlar. Analog ve output seçenekleri
             
             //Combo hücreleri
             Hucre inputCombo = AdresGetir(3, lv);                     // Input seçimi
@@ -1934,7 +1934,7 @@ namespace AlsaFen
                 // Maps the device code in row 3's optDeger to an index in its filtered list. Types
                 // 0 and 1 group codes 0-2, 3-6 and 7-9 into indexes 0, 1 and 2. Type 2 pairs them,
                 // so code 5 gives index 2. Codes outside 0-9 leave ComboDeger as it was.
-                if (GirisTipiGetir(2, lv) == 0d)
+                if (GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv) == 0d)
                 {
                     switch (inputCombo.optDeger.ToString())
                     {
@@ -1961,7 +1961,7 @@ namespace AlsaFen
                     potACombo.optAktif = true;
                     potBCombo.optAktif = true;
                 }
-                else if (GirisTipiGetir(2, lv) == 1d)
+                else if (GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv) == 1d)
                 {
                     switch (inputCombo.optDeger.ToString())
                     {
@@ -1995,7 +1995,7 @@ namespace AlsaFen
                     potBCombo.ComboDeger = 9;
                     potBCombo.optAktif = false;
                 }
-                else if (GirisTipiGetir(2, lv) == 2d)
+                else if (GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv) == 2d)
                 {
                     switch (inputCombo.optDeger.ToString())
                     {
@@ -2053,7 +2053,7 @@ namespace AlsaFen
             {
                 // With input type 2 and an index above 2, the failure is dropped without a
                 // message.
-                if (GirisTipiGetir(2, lv) == 2d && inputCombo.ComboDeger > 2) 
+                if (GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv) == 2d && inputCombo.ComboDeger > 2) 
                 {
                     return;
                 }
@@ -2081,7 +2081,7 @@ namespace AlsaFen
                 // Types 0 and 1 map indexes 0, 1 and 2 to codes 0, 3 and 7; type 2 maps index n to
                 // code 2n. A code inside a group does not survive the round trip: code 5 of type 0
                 // gives index 1 and comes back as 3.
-                if (GirisTipiGetir(2, lv) == 0d || GirisTipiGetir(2, lv) == 1d)
+                if (GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv) == 0d || GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv) == 1d)
                 {
                     switch (inputCombo.ComboDeger.ToString())
                     {
@@ -2098,7 +2098,7 @@ namespace AlsaFen
                             break;
                     }
                 }
-                else if (GirisTipiGetir(2, lv) == 2d)
+                else if (GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv) == 2d)
                 {
                     switch (inputCombo.ComboDeger.ToString())
                     {
@@ -2174,7 +2174,7 @@ namespace AlsaFen
             // matched by GirisTipi plus the input code in their PotA element. Every matching
             // record appends its non-empty Combo0 to Combo9 entries, so two matches give one
             // concatenated list.
-            tGirisTipi = GirisTipiGetir(2, lv);
+            tGirisTipi = GirisTipiGetir(Data.ListeSira.Liste1Sira_GirisTipi, lv);
             tPotA = GirisTipiGetir(3, lv);
 
             // Lists are emptied first so that a change of type or input never leaves entries from
