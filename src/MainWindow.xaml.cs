@@ -406,8 +406,7 @@ namespace AlsaFen
                 // tr-TR and "1,234.5" for en-US.
                 if (h.Tip == "float")
                 {
-                    double doubleDeger = h.doubleDeger;
-                    h.Deger = String.Format(ci, "{0:#,0.0}", doubleDeger);
+                    h.Deger = String.Format(ci, "{0:#,0.0}", h.doubleDeger);
                 }
                 else if (h.Tip == "float2")
                 {
@@ -500,8 +499,7 @@ namespace AlsaFen
                         if (h.Tip == "float")
                         {
                             h.doubleDeger = Convert.ToDouble(rwd.floatRegisters[adres]);
-                            doubleDeger = h.doubleDeger;
-                            h.Deger = String.Format(ci, "{0:#,0.0}", doubleDeger);
+                            h.Deger = String.Format(ci, "{0:#,0.0}", h.doubleDeger);
                         }
                         else if (h.Tip == "float2")
                         {
@@ -516,14 +514,12 @@ namespace AlsaFen
                         else if (h.Tip == "float4")
                         {
                             h.doubleDeger = Convert.ToDouble(rwd.floatRegisters[adres]);
-                            doubleDeger = h.doubleDeger;
-                            string voltUnit = "mV";
                             // Magnitudes below 1 are shown in millivolts: 0.0123 shows as 12.3000
                             // mV and 2.5 as 2.5000 V.
                             if (Math.Abs(h.doubleDeger) < 1)
                             {
                                 doubleDeger = h.doubleDeger * 1000;
-                                h.Birim = voltUnit;
+                                h.Birim = "mV";
                             }
                             else
                             {
@@ -2151,8 +2147,7 @@ namespace AlsaFen
             // Positions refer to the sorted view of lv.Items, so the XML Sira values decide which
             // row sits at each index. GetItemAt throws ArgumentOutOfRangeException when the list
             // is shorter.
-            Hucre h = (Hucre)lv.Items.GetItemAt(inputSira);
-            return h;
+            return (Hucre)lv.Items.GetItemAt(inputSira);
         }
         
         // Input'a göre halbu peeseti sadece optitonlu cihazlar için kullanılıyor

@@ -48,8 +48,8 @@ namespace AlsaFen
             btnOtomatik.Content = rm.GetString("btnOtomatik", ci);
             //-----------------------
             int fark = 0;
-            string[] sender_ = Owner.GetType().ToString().Split('.');
-            if (sender_[1] == "MainWindow")
+            string[] Objeler = Owner.GetType().ToString().Split('.');
+            if (Objeler[1] == "MainWindow")
                 fark = 4;
             else
                 fark = 2;
@@ -324,7 +324,7 @@ namespace AlsaFen
                     }
                     for (port_ind = 0; port_ind <= 2; port_ind++) //(port paritesi) 
                     {
-                        mWin.rwd.Open(port, (int)baudRates[k], (Parity)Metodlar.indeksToParite(port_ind), delay); //Portu Aç
+                        mWin.rwd.Open(port, baud, Metodlar.indeksToParite(port_ind), delay); //Portu Aç
                         for (byte id = 1; id <= 247; id++)
                         {
                             ind++;
@@ -333,8 +333,8 @@ namespace AlsaFen
                             if (mWin.rwd.ReadDefaultSettings(id, 0, 2)) //Farklı ID'ler gezilir.
                             {
                                 mWin.rwd.sp.Close();
-                                tempBaudRate = (int)baudRates[k];
-                                tempParite = (Parity)Metodlar.indeksToParite(port_ind);
+                                tempBaudRate = baud;
+                                tempParite = Metodlar.indeksToParite(port_ind);
                                 tempSlaveID = id;
                                 return;
                             }
